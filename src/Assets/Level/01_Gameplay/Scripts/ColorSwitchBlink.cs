@@ -1,0 +1,64 @@
+using System.Collections;
+using DG.Tweening;
+using UnityEngine;
+
+namespace ColorSnake
+{
+    [RequireComponent(typeof(LineRenderer))]
+    [RequireComponent(typeof(BoxCollider2D))]
+    public class ColorSwitchBlink : MonoBehaviour
+    {
+        private const string PLAYER_TAG = "Player";
+        private const float FADEOUT_TIME = 5f;
+        private const float COLOR_TWEEN_TIME = 0.2f;
+        
+        private readonly WaitForSeconds wait = new WaitForSeconds(FADEOUT_TIME);
+        private LineRenderer line;
+        private ParticleSystem particles;
+        private Tween sq;
+
+        public void OnSetColor(Color32 c)
+        {
+            SetupColorChangeSequence(c);
+        }
+
+        private void SetupColorChangeSequence(Color32 c)
+        {
+            if (sq != null && sq.IsPlaying()) sq.Kill(true);
+            if (line == null) line = GetComponent<LineRenderer>();
+            if (particles == null) particles = GetComponent<ParticleSystem>();
+            line.startColor = c;
+            line.endColor = c;
+            Color fromColor0 = line.startColor, fromColor1 = line.endColor;
+            line.enabled = true;
+            var fromColor2 = line.startColor;
+            fromColor2.a = 0;
+            var fromColor3 = line.endColor;
+            fromColor3.a = 0;
+            Color2 fromColors1 = new Color2(fromColor0, fromColor1);
+            Color2 fromColors2 = new Color2(fromColor2, fromColor3);
+            
+            sq = DOTween.Sequence().Append(
+                        line.DOColor(fromColors1, fromColors2, COLOR_TWEEN_TIME))
+                    .Append(line.DOColor(fromColors2, fromColors1,COLOR_TWEEN_TIME))
+                    .SetLoops(-1)
+                    .SetUpdate(true);
+            var main = particles.main;
+            main.startColor = fromColor0;
+        }
+
+        private void OnTriggerEnter2D(Collider2D collision)
+        {
+            if (!collision.CompareTag(PLAYER_TAG)) return;
+            line.enabled = false;
+            particles.Play();
+            StartCoroutine(DeactivateOnFinish());
+        }
+
+        private IEnumerator DeactivateOnFinish()
+        {
+            yield return wait;
+            gameObject.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace CalsaLio.Utils.Extensions
+{
+	public static class TransformExtensions
+	{
+		public static Transform FindDeepChild(this Transform aParent, string aName)
+		{
+			Transform result = aParent.Find(aName);
+			if (result != null)
+			{
+				return result;
+			}
+
+			foreach (Transform child in aParent)
+			{
+				result = child.FindDeepChild(aName);
+				if (result != null)
+				{
+					return result;
+				}
+			}
+			return null;
+		}
+	}
+}
