@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using CalsaLio.Utils.Extensions;
 using CalsaLio.Utils.PlayerPrefs;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace CalsaLio.Config
+{
+	public abstract class AbstractConfig : ScriptableObject
+	{
+	}
+}
