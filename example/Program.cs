@@ -76,9 +76,11 @@ namespace ColorSnake.Example
             }
         }
 
-        // Press at from, move to to over ten frames, release: a tap when both are the same.
+        // Move to from, press, move to to over ten frames, release: a tap when both are the same.
         static void Press(Vector2 from, Vector2 to)
         {
+            Engine.SetMouse(from, false);
+            Engine.Frame();
             for (var i = 0; i <= 10; i++)
             {
                 Engine.SetMouse(from + (to - from) * (i / 10f), true);

@@ -18,7 +18,7 @@ public abstract class EngineTest : IDisposable
         UnityEngine.Random.InitState(7);
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Clear();
         Directory.Delete(saves, true);

@@ -56,6 +56,7 @@ public sealed class Tweener : Tween
 public sealed class Sequence : Tween
 {
     readonly List<Tween> kids = new();
+    public Sequence() => ease = Ease.Linear;
     readonly List<float> at = new();
     float dur;
     internal override float D => dur;
@@ -75,8 +76,8 @@ public static class TweenSettingsExtensions
     public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops < 0 || loops == int.MaxValue ? -1 : loops; return t; }
     public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
     public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
-    public static T Play<T>(this T t) where T : Tween { t.paused = false; return t; }
-    public static T Pause<T>(this T t) where T : Tween { t.paused = true; return t; }
+    public static T Play<T>(this T t) where T : Tween { if (t != null) t.paused = false; return t; }
+    public static T Pause<T>(this T t) where T : Tween { if (t != null) t.paused = true; return t; }
 }
 
 public static class DOTween

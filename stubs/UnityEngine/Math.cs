@@ -29,8 +29,7 @@ public struct Vector3
     public float x, y, z;
     public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
     public static Vector3 zero => new(); public static Vector3 one => new(1, 1, 1);
-    public static Vector3 up => new(0, 1, 0); public static Vector3 down => new(0, -1, 0);
-    public static Vector3 right => new(1, 0, 0); public static Vector3 left => new(-1, 0, 0);
+    public static Vector3 up => new(0, 1, 0); public static Vector3 right => new(1, 0, 0);
     public static Vector3 forward => new(0, 0, 1);
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -48,7 +47,6 @@ public struct Vector3
     public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
     public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
     public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
@@ -113,10 +111,7 @@ public struct Color
 {
     public float r, g, b, a;
     public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public static Color white => new(1, 1, 1); public static Color black => new(0, 0, 0);
-    public static Color clear => new(); public static Color red => new(1, 0, 0);
-    public static Color green => new(0, 1, 0); public static Color blue => new(0, 0, 1);
-    public static Color yellow => new(1, 235 / 255f, 4 / 255f); public static Color gray => new(.5f, .5f, .5f);
+    public static Color white => new(1, 1, 1); public static Color clear => new(); public static Color gray => new(.5f, .5f, .5f);
     public static bool operator ==(Color p, Color q) =>
         new Vector3(p.r - q.r, p.g - q.g, p.b - q.b).sqrMagnitude + (p.a - q.a) * (p.a - q.a) < 1e-10f;
     public static bool operator !=(Color p, Color q) => !(p == q);
@@ -138,28 +133,20 @@ public struct Color32
 
 public static class Mathf
 {
-    public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI, Epsilon = float.Epsilon, Infinity = float.PositiveInfinity;
+    public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
     public static float Sin(float f) => MathF.Sin(f); public static float Cos(float f) => MathF.Cos(f);
     public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     public static float Acos(float f) => MathF.Acos(f); public static float Sqrt(float f) => MathF.Sqrt(f);
     public static float Abs(float f) => MathF.Abs(f); public static int Abs(int i) => Math.Abs(i);
-    public static float Sign(float f) => f >= 0 ? 1 : -1;
     public static float Min(float a, float b) => a < b ? a : b; public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b; public static int Max(int a, int b) => a > b ? a : b;
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
     public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0, 1);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-    public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
     public static float Repeat(float t, float length) => t - MathF.Floor(t / length) * length;
-    public static float PingPong(float t, float length) => length - Abs(Repeat(t, length * 2) - length);
     public static float DeltaAngle(float a, float b) { float d = Repeat(b - a, 360); return d > 180 ? d - 360 : d; }
-    public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8);
-    public static float Round(float f) => MathF.Round(f); public static float Floor(float f) => MathF.Floor(f);
-    public static int FloorToInt(float f) => (int)MathF.Floor(f);
     public static int RoundToInt(float f) => (int)MathF.Round(f);
-    public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); return from + (to - from) * t * t * (3 - 2 * t); }
 }
 
 [Serializable]
@@ -168,8 +155,6 @@ public struct Rect
     public float x, y, width, height;
     public Rect(float x, float y, float w, float h) { this.x = x; this.y = y; width = w; height = h; }
     public float xMin => x; public float yMin => y; public float xMax => x + width; public float yMax => y + height;
-    public Vector2 position => new(x, y); public Vector2 size => new(width, height);
-    public Vector2 center => new(x + width / 2, y + height / 2);
     public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
     public bool Contains(Vector3 p) => Contains((Vector2)p);
 }
@@ -182,7 +167,6 @@ public struct Bounds
     public Vector3 extents => size / 2;
     public Vector3 min => center - extents; public Vector3 max => center + extents;
     public bool Intersects(Bounds o) => min.x < o.max.x && max.x > o.min.x && min.y < o.max.y && max.y > o.min.y; // 2D: z ignored
-    public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y;
 }
 
 [Serializable]
@@ -200,8 +184,6 @@ public struct Matrix4x4
             for (int c = 0; c < 4; c++) m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
         return m;
     }
-    public Vector3 MultiplyPoint3x4(Vector3 p) =>
-        new(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
 }
 
 public static class Random

@@ -284,17 +284,13 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly Dictionary<string, Object> loaded = new();
-
         public static T Load<T>(string path) where T : Object
         {
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
-            if (loaded.TryGetValue(file, out var o) && o && o is T t) return t;
             if (!typeof(ScriptableObject).IsAssignableFrom(typeof(T)) || !File.Exists(file)) return null;
             var so = ScriptableObject.CreateInstance(typeof(T));
             so.name = path;
             JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
-            loaded[file] = so;
             return so as T;
         }
     }
