@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using CalsaLio.API;
 using ColorSnake;
 using UnityEngine;
 using Xunit;
@@ -29,5 +31,7 @@ public abstract class EngineTest : IDisposable
         Engine.Reset();
         typeof(GameManager).GetProperty(nameof(GameManager.Instance)).SetValue(null, null);
         InputManager.instance = null;
+        typeof(HApi.Gameplay).GetField("gameLost", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(HApi.Gameplay).GetField("currentScore", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
     }
 }

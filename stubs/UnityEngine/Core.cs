@@ -543,7 +543,12 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            while (objects.Count > 0) Kill(objects[0].transform.root.gameObject);
+            while (objects.Count > 0)
+            {
+                var g = objects[0];
+                Kill(g);
+                objects.Remove(g);
+            }
             scripts.Clear();
             routines.Clear();
             pending.Clear();
@@ -620,7 +625,6 @@ namespace UnityEngine
             }
             else if (o is MonoBehaviour m)
             {
-                m.destroyed = true;
                 if (m.live)
                 {
                     m.live = false;
