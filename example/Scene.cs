@@ -22,7 +22,6 @@ namespace ColorSnake.Example
         public GameObject Camera, Game, Pools, Map, Player, Canvas, Background, Quad, Letter, Tutorial;
         public IntVariable PointsScale;
         readonly List<GameObject> roots = new List<GameObject>();
-        readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
         public static Scene Build()
         {
@@ -48,6 +47,7 @@ namespace ColorSnake.Example
             Set(Game.GetComponent<AudioManager>(), "sounds", clips.Select(n => AudioClip.Create(n, 4410, 1, 44100, false)).ToList());
 
             Pools = Root("Pools", Vector3.zero, typeof(PoolManager));
+            var prefabs = new Dictionary<string, GameObject>();
             foreach (var name in Segments) prefabs[name] = Segment(name);
             prefabs["Color Switch"] = ColorSwitch();
             prefabs["Fire Boost"] = FireBoost();
@@ -67,7 +67,7 @@ namespace ColorSnake.Example
             Player = Root("Player", Vector3.zero, typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(Player));
             Player.tag = "Player";
             Player.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-            foreach (var skin in HApiConfig().categories[0].items)
+            foreach (var skin in CalsaLio.API.HApi.Utils.GetConfig<CustomizationConfig>().categories[0].items)
                 foreach (var suffix in new[] { "", " Fire" })
                     Child("Representation " + skin + suffix, Player, Vector3.zero, typeof(SpriteRenderer), typeof(Ara.AraTrail), typeof(TrailRenderer), typeof(ParticleSystem)).SetActive(false);
             foreach (var name in new[] { "Color Splash", "Rainbow Splash" }) Splash(name, typeof(ColorSplashBehaviour));
@@ -88,8 +88,6 @@ namespace ColorSnake.Example
                 "background", background.GetComponent<SpriteRenderer>(), "bgGlow", Particles("Glow", Letter), "collectEffect", Particles("Collect", Letter));
             Letter.GetComponent<LetterQuestHit>().Letter = 'C';
         }
-
-        static CustomizationConfig HApiConfig() => CalsaLio.API.HApi.Utils.GetConfig<CustomizationConfig>();
 
         GameObject Root(string name, Vector3 position, params Type[] components)
         {
