@@ -103,7 +103,7 @@ namespace ColorSnake.Example
             var snake = scene.Player.transform.position;
             var skin = gm.GetCurrentRepresentation();
             var fire = scene.Player.transform.Find("Representation " + skin + " Fire").gameObject.activeSelf;
-            Console.WriteLine($"score {gm.Score} | best {HApi.Gameplay.GetBestScore()} | diamonds {HApi.Economy.GetSoftCurrency()} | letters {LetterGameBaseAsset.CollectedLetters} | game {(gm.GameStarted ? "on" : "over")} | immortal {(gm.ImmortalActive ? "on" : "off")} | paused {(Time.timeScale == 0 ? "yes" : "no")}");
+            Console.WriteLine($"score {gm.Score} | best {HApi.Gameplay.GetBestScore()} | diamonds {HApi.Economy.GetSoftCurrency()} | letters {LetterGameBaseAsset.CollectedLetters} | game {(gm.GameStarted ? "on" : scene.Tutorial.activeSelf ? "not started" : "over")} | immortal {(gm.ImmortalActive ? "on" : "off")} | paused {(Time.timeScale == 0 ? "yes" : "no")}");
             Console.WriteLine($"snake x {F(snake.x)} y {F(snake.y)} colour {Name(gm.CurrentColor)} skin {skin} fire {(fire ? "on" : "off")}");
             var ahead = UnityEngine.Object.FindObjectsOfType<SpriteRenderer>()
                 .Where(r => shownTags.Contains(r.tag) && r.transform.position.y > snake.y - 0.5f && r.transform.position.y < snake.y + 8)
