@@ -51,7 +51,8 @@ namespace ColorSnake.Example
             foreach (var name in Segments) prefabs[name] = Segment(name);
             prefabs["Color Switch"] = ColorSwitch();
             prefabs["Fire Boost"] = FireBoost();
-            prefabs["Soft Currency"] = Pickup("Soft Currency", "SoftCurrency");
+            prefabs["Soft Currency"] = Pickup("Soft Currency", "SoftCurrency", typeof(DeactivateOnColision));
+            Set(prefabs["Soft Currency"].GetComponent<DeactivateOnColision>(), "delay", 0.1f);
             Set(Pools.GetComponent<PoolManager>(), "poolList", prefabs.Select(p => Pool(p.Key, Pools, p.Value, 3)).ToList());
 
             PointsScale = ScriptableObject.CreateInstance<IntVariable>();
@@ -91,10 +92,8 @@ namespace ColorSnake.Example
 
         GameObject Root(string name, Vector3 position, params Type[] components)
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
+            var go = Prefab(name, components);
             go.transform.position = position;
-            foreach (var type in components) go.AddComponent(type);
             roots.Add(go);
             return go;
         }
@@ -217,7 +216,6 @@ namespace ColorSnake.Example
             pickup.tag = tag;
             Sprite(pickup, 0.4f, 0.4f, Color.white);
             Trigger(pickup, 0.6f, 0.6f);
-            if (tag == "SoftCurrency") Set(pickup.AddComponent<DeactivateOnColision>(), "delay", 0.1f);
             return pickup;
         }
 

@@ -192,8 +192,8 @@ public class GameJobTests : GameTest
         Tap();
         log.GetStringBuilder().Clear();
         Reach(Obstacle(true));
-        Reach(Find("SoftCurrency"));
         Reach(Find("ColorSwitch"));
+        Reach(Find("SoftCurrency"));
         Reach(Obstacle(false));
         HApi.Gameplay.ContinueGame();
         Engine.Frame();

@@ -40,19 +40,9 @@ public abstract class GameTest : EngineTest
         Engine.Frame();
     }
 
-    protected static void Tap()
-    {
-        Press(false);
-        Press(true);
-        Press(false);
-    }
+    protected void Tap() => Program.Play(scene, "tap");
 
-    protected static void Drag(float dx)
-    {
-        Press(false, 360 - dx / 2);
-        for (var i = 0; i <= 10; i++) Press(true, 360 - dx / 2 + dx * i / 10);
-        Press(false, 360 + dx / 2);
-    }
+    protected void Drag(float dx) => Program.Play(scene, "drag " + dx);
 
     // The lowest active object with the tag that matches.
     protected static GameObject Find(string tag, Func<SpriteRenderer, bool> match = null) =>
