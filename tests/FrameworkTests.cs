@@ -46,7 +46,7 @@ public class ImageCacheTest : EngineTest
         var hits = 0;
         _ = Task.Run(async () =>
         {
-            for (var i = 0; i < 3; i++)
+            for (var i = 0; i < 4; i++)
             {
                 var c = await server.GetContextAsync();
                 Interlocked.Increment(ref hits);
@@ -73,6 +73,9 @@ public class ImageCacheTest : EngineTest
             ImageCache.Load(root + "gone.png", s => disk = null, () => errors++);
             Until(() => errors > 0);
             Assert.Equal((1, 2, true), (errors, hits, disk != null));
+            ImageCache.Load(root + "gone.png", s => disk = null, () => errors++);
+            Until(() => errors > 1);
+            Assert.Equal((2, 3), (errors, hits));
         }
         finally
         {
@@ -126,12 +129,12 @@ public class AppTest : EngineTest
     [Fact]
     public void HInputFollowsTheMouse()
     {
-        foreach (var held in new[] { true, false })
+        foreach (var (held, down) in new[] { (true, true), (true, false), (false, false) })
         {
             var at = new Vector2(held ? 12 : 5, 34);
             Engine.SetMouse(at, held);
             Engine.Frame();
-            Assert.Equal((held, held, at), (HInput.IsInputPressed(), HInput.IsInputDown(), HInput.GetInputPosition()));
+            Assert.Equal((held, down, at), (HInput.IsInputPressed(), HInput.IsInputDown(), HInput.GetInputPosition()));
         }
     }
 

@@ -109,21 +109,46 @@ public class GameRuleTests : GameTest
         Assert.Equal(new[] { 0, 1, 2, 3 }, held.Take(4).OrderBy(i => i));
         Assert.Equal(new[] { 0, 1, 2, 3 }, held.Skip(3).Take(4).OrderBy(i => i));
         Assert.Equal(new[] { 0, 1, 2, 3 }, held.Skip(6).Take(4).OrderBy(i => i));
+        Levels.levels = new List<string> { "a" };
+        typeof(LevelManager).GetMethod("ResetHolds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Levels, null);
+        Assert.Equal(new[] { 0, 0, 0 }, Enumerable.Range(0, 3).Select(_ => Levels.HoldNext()));
     }
 
     [Fact]
     public void TheMapMovesOnAtEachTresholdAndStopsAtTheLastLevel()
     {
-        Levels.UpdateMap();
-        Assert.Equal(new[] { "Row", "Gate" }, Levels.levels);
-        Game.AddScore(3);
-        Levels.UpdateMap();
-        Levels.UpdateMap();
-        Assert.Equal(new[] { "Row", "Gate", "Orbit", "Fall" }, Levels.levels);
-        Game.AddScore(1000);
-        for (var i = 0; i < 3; i++) Levels.UpdateMap();
-        Assert.Equal(new[] { "Gate", "Orbit", "Fall", "Fuzz" }, Levels.levels);
-        Assert.Equal(2, Levels.CurrentMapIndex);
+        var config = HApi.Utils.GetConfig<MapGenConfig>();
+        config.levels[1].coinsPerSegment = 5;
+        try
+        {
+            Levels.UpdateMap();
+            Assert.Equal(new[] { "Row", "Gate" }, Levels.levels);
+            Game.AddScore(3);
+            Levels.UpdateMap();
+            Assert.Equal(new[] { "Row", "Gate", "Orbit", "Fall" }, Levels.levels);
+            Assert.Equal((1, 2), (Levels.CurrentMapIndex, Levels.CurrentMapScoreScale));
+            Levels.UpdateMap();
+            Assert.Equal(1, Levels.CurrentMapIndex);
+            Game.AddScore(1000);
+            for (var i = 0; i < 3; i++) Levels.UpdateMap();
+            Assert.Equal(new[] { "Gate", "Orbit", "Fall", "Fuzz" }, Levels.levels);
+            Assert.Equal(2, Levels.CurrentMapIndex);
+        }
+        finally
+        {
+            config.levels[1].coinsPerSegment = 2;
+        }
+    }
+
+    [Fact]
+    public void ADestroyedSnakeHearsNoMoreGameEvents()
+    {
+        Tap();
+        Object.Destroy(scene.Player);
+        Engine.Frame();
+        HApi.Economy.ActivateCustomizationItem(new CustomizationID("Protagonist Skins", "Neon"));
+        Game.KillPlayer(Obstacle(false));
+        Assert.False(Game.GameStarted);
     }
 
     [Fact]

@@ -43,7 +43,7 @@ namespace ColorSnake
 
       if (score >= nextScoreTreshold)
       {
-        BuildMap(CurrentMapIndex);
+        BuildMap(CurrentMapIndex + 1);
       }
     }
 
@@ -88,7 +88,7 @@ namespace ColorSnake
         return;
       }
 
-      CurrentMapScoreScale = currentMap.coinsPerSegment;
+      CurrentMapScoreScale = currentMap.pointsForHit;
       levels = currentMap.segments;
       nextScoreTreshold = currentMap.treshold;
 
@@ -96,7 +96,7 @@ namespace ColorSnake
 
       CurrentMapIndex++;
 
-      if (CurrentMapIndex == mapGenConfig.levels.Length)
+      if (CurrentMapIndex == mapGenConfig.levels.Length - 1)
       {
         nextScoreTreshold = -1;
       }
@@ -119,8 +119,12 @@ namespace ColorSnake
     {
       var lastHeld = heldLevels.Last();
       ResetHolds();
-      heldLevels.Add(lastHeld);
-      unheldLevels.Remove(lastHeld);
+
+      if (unheldLevels.Count > 1)
+      {
+        heldLevels.Add(lastHeld);
+        unheldLevels.Remove(lastHeld);
+      }
     }
 
     public int HoldNext()

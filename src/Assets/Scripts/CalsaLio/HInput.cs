@@ -21,7 +21,7 @@ namespace CalsaLio.Utils
 				return Input.touches.Length > 0 && Input.touches[0].phase == TouchPhase.Began;
 			}
 
-			return Input.GetMouseButton(0);
+			return Input.GetMouseButtonDown(0);
 		}
 
 		public static Vector2 GetInputPosition()

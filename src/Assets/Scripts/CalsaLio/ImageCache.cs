@@ -23,6 +23,7 @@ namespace CalsaLio.Utils
         UnityAction onError;
 
         Sprite sprite;
+        bool failed;
 
         private ImageCache(string url, 
 						  UnityAction<Sprite> onSuccess,
@@ -144,6 +145,7 @@ namespace CalsaLio.Utils
 
         void DispatchError()
         {
+            failed = true;
             onError.Dispatch();
             ResetCallbacks();
         }
@@ -158,13 +160,13 @@ namespace CalsaLio.Utils
         
         public static void Load(string url, UnityAction<Sprite> onSuccess, UnityAction onError = null)
         {
-            if(imageCaches.ContainsKey(url))
+            if(imageCaches.ContainsKey(url) && !imageCaches[url].failed)
             {
                 imageCaches[url].RegisterHandlers(onSuccess, onError);
             }
             else
             {
-                imageCaches.Add(url, new ImageCache(url, onSuccess, onError));
+                imageCaches[url] = new ImageCache(url, onSuccess, onError);
             }
         }
 

@@ -660,7 +660,11 @@ namespace ColorSnake
 
         private void OnDestroy()
         {
+            GameManager.Instance.GameOverCallback -= OnGameOver;
+
             GameManager.Instance.GameContinueCallback -= OnGameContinue;
+
+            GameManager.Instance.SkinActiveCallback -= SelectCurrentRepresentation;
 
             GameManager.Instance.BestScoreCallback -= OnNewBestScore;
 
