@@ -103,14 +103,15 @@ public class GameRuleTests : GameTest
     [Fact]
     public void HoldNextGoesThroughAllSegmentsBeforeOneRepeats()
     {
+        var resetHolds = typeof(LevelManager).GetMethod("ResetHolds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         Levels.levels = new List<string> { "a", "b", "c", "d" };
-        typeof(LevelManager).GetMethod("ResetHolds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Levels, null);
+        resetHolds.Invoke(Levels, null);
         var held = Enumerable.Range(0, 10).Select(_ => Levels.HoldNext()).ToList();
         Assert.Equal(new[] { 0, 1, 2, 3 }, held.Take(4).OrderBy(i => i));
         Assert.Equal(new[] { 0, 1, 2, 3 }, held.Skip(3).Take(4).OrderBy(i => i));
         Assert.Equal(new[] { 0, 1, 2, 3 }, held.Skip(6).Take(4).OrderBy(i => i));
         Levels.levels = new List<string> { "a" };
-        typeof(LevelManager).GetMethod("ResetHolds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Levels, null);
+        resetHolds.Invoke(Levels, null);
         Assert.Equal(new[] { 0, 0, 0 }, Enumerable.Range(0, 3).Select(_ => Levels.HoldNext()));
     }
 
