@@ -50,7 +50,7 @@ namespace ColorSnake
 
         private void OnTriggerEnter2D(Collider2D other)
         {
-            var color = (Color32) GameManager.Instance.CurrentColor;
+            var color = GameManager.Instance.CurrentColor;
             if (color != sr.color && !GameManager.Instance.ImmortalActive) return;
             followersData.ForEach(DissolveFollower);
         }

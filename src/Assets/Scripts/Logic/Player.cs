@@ -316,7 +316,7 @@ namespace ColorSnake
 
             highscore.gameObject.GetComponent<Animation>().Play();
 
-            if ((bool) rainbowSplash)
+            if (rainbowSplash)
                 rainbowSplash.SplashNoColor();
         }
 
@@ -325,7 +325,7 @@ namespace ColorSnake
             if (!isPlaying)
                 return;
 
-            if ((bool) pointIndicator)
+            if (pointIndicator)
                 UpdateScoreIndicator();
 
             // Vertical momentum
@@ -568,7 +568,7 @@ namespace ColorSnake
                         // Burst of color particles
                         splash.Splash(color);
 
-                    if (playerIsImmortal && (bool) rainbowSplash)
+                    if (playerIsImmortal && rainbowSplash)
                         rainbowSplash.SplashNoColor();
 
                     // Hit particles
