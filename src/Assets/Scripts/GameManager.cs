@@ -186,9 +186,9 @@ namespace ColorSnake
         return list.GetRandomElement();
       }
 
-      var _list = list.Where(_ => !except.Any(e => e.Equals(_))).ToList();
-      var rndIndex = UnityEngine.Random.Range(0, _list.Count);
-      return _list[rndIndex];
+      var remaining = list.Where(item => !except.Any(e => e.Equals(item))).ToList();
+      var rndIndex = UnityEngine.Random.Range(0, remaining.Count);
+      return remaining[rndIndex];
     }
 
     public static Color32 SelectColor(IList<Color32> except = null)

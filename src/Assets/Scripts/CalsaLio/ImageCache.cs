@@ -126,13 +126,13 @@ namespace CalsaLio.Utils
             }
             else
             {
-                var texture = ((DownloadHandlerTexture) request.downloadHandler);
-                sprite = Utils.GetSprite(texture.texture);
+                var downloadHandler = (DownloadHandlerTexture) request.downloadHandler;
+                sprite = Utils.GetSprite(downloadHandler.texture);
                 DispatchSuccess();
 
                 if(!IsCached)
                 {
-                    SaveToCache(texture.data);
+                    SaveToCache(downloadHandler.data);
                 }
             }
         }

@@ -29,22 +29,22 @@ namespace ColorSnake
             if (particles == null) particles = GetComponent<ParticleSystem>();
             line.startColor = c;
             line.endColor = c;
-            Color fromColor0 = line.startColor, fromColor1 = line.endColor;
+            Color opaqueStart = line.startColor, opaqueEnd = line.endColor;
             line.enabled = true;
-            var fromColor2 = line.startColor;
-            fromColor2.a = 0;
-            var fromColor3 = line.endColor;
-            fromColor3.a = 0;
-            Color2 fromColors1 = new Color2(fromColor0, fromColor1);
-            Color2 fromColors2 = new Color2(fromColor2, fromColor3);
+            var clearStart = line.startColor;
+            clearStart.a = 0;
+            var clearEnd = line.endColor;
+            clearEnd.a = 0;
+            Color2 opaqueColors = new Color2(opaqueStart, opaqueEnd);
+            Color2 clearColors = new Color2(clearStart, clearEnd);
             
             sq = DOTween.Sequence().Append(
-                        line.DOColor(fromColors1, fromColors2, COLOR_TWEEN_TIME))
-                    .Append(line.DOColor(fromColors2, fromColors1,COLOR_TWEEN_TIME))
+                        line.DOColor(opaqueColors, clearColors, COLOR_TWEEN_TIME))
+                    .Append(line.DOColor(clearColors, opaqueColors,COLOR_TWEEN_TIME))
                     .SetLoops(-1)
                     .SetUpdate(true);
             var main = particles.main;
-            main.startColor = fromColor0;
+            main.startColor = opaqueStart;
         }
 
         private void OnTriggerEnter2D(Collider2D collision)

@@ -8,12 +8,12 @@ public class OffsetScrollBehaviour : MonoBehaviour
 
 	private Vector2 savedOffset;
 	private float savedScrollSpeed;
-	private MeshRenderer sr;
+	private MeshRenderer meshRenderer;
 
 	private void Start()
 	{
-		sr = GetComponent<MeshRenderer>();
-		savedOffset = sr.sharedMaterial.GetTextureOffset("_MainTex");
+		meshRenderer = GetComponent<MeshRenderer>();
+		savedOffset = meshRenderer.sharedMaterial.GetTextureOffset("_MainTex");
 		savedScrollSpeed = scrollSpeed;
 		ColorSnake.GameManager.Instance.GameOverCallback += OnGameOver;
 		ColorSnake.GameManager.Instance.GameContinueCallback += OnGameContinue;
@@ -33,11 +33,11 @@ public class OffsetScrollBehaviour : MonoBehaviour
 	{
 		var offset = Mathf.Repeat(Time.time * scrollSpeed, 1f);
 		var xy = new Vector2(savedOffset.x, offset);
-		sr.sharedMaterial.SetTextureOffset("_MainTex", xy);
+		meshRenderer.sharedMaterial.SetTextureOffset("_MainTex", xy);
 	}
 
 	private void OnDisable()
 	{
-		sr.sharedMaterial.SetTextureOffset("_MainTex", savedOffset);
+		meshRenderer.sharedMaterial.SetTextureOffset("_MainTex", savedOffset);
 	}
 }
