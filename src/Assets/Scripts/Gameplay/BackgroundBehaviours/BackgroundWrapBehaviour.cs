@@ -60,17 +60,17 @@ namespace ColorSnake
 
         private void SetInitialBgItems()
         {
-            var pos = new Vector3(-1,-3,0) * 5.12f;
+            var pos = new Vector3(-1,-3,0) * TEXTURE_HALF;
             
             for (int i = 0; i < BG_TILES_ROWS_NUM; i++)
             {
                 for (int j = 0; j < BG_TILES_COLUMNS_NUM; j++)
                 {
                     SpawnOne(pos);
-                    pos.x += 5.12f;
+                    pos.x += TEXTURE_HALF;
                 }
-                pos.y += 5.12f;
-                pos.x = -5.12f;
+                pos.y += TEXTURE_HALF;
+                pos.x = -TEXTURE_HALF;
             }
             lastY = pos.y;
         }
@@ -78,13 +78,13 @@ namespace ColorSnake
         private IEnumerator SpawnRowInNextFrame()
         {
             yield return null;
-            var pos = new Vector3(-5.12f, lastY, 0);
+            var pos = new Vector3(-TEXTURE_HALF, lastY, 0);
             for (int j = 0; j < BG_TILES_COLUMNS_NUM; j++)
             {
                 SpawnOne(pos);
-                pos.x += 5.12f;
+                pos.x += TEXTURE_HALF;
             }
-            lastY += 5.12f;
+            lastY += TEXTURE_HALF;
         }
 
         private IEnumerator UnholdLastRow()
