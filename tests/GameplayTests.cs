@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class GameJobTests : GameTest
+public class GameplayTests : GameTest
 {
     const string CHEAT = "Toggle IMMORTAL Snek";
 
