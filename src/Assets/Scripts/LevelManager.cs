@@ -100,8 +100,6 @@ namespace ColorSnake
       {
         nextScoreTreshold = -1;
       }
-
-      CurrentMapIndex = Mathf.Clamp(CurrentMapIndex, 0, mapGenConfig.levels.Length - 1);
     }
 
     private void ResetHolds()
