@@ -119,6 +119,7 @@ public class GameRuleTests : GameTest
     public void TheMapMovesOnAtEachTresholdAndStopsAtTheLastLevel()
     {
         var config = HApi.Utils.GetConfig<MapGenConfig>();
+        var shippedCoins = config.levels[1].coinsPerSegment;
         config.levels[1].coinsPerSegment = 5;
         try
         {
@@ -137,7 +138,7 @@ public class GameRuleTests : GameTest
         }
         finally
         {
-            config.levels[1].coinsPerSegment = 2;
+            config.levels[1].coinsPerSegment = shippedCoins;
         }
     }
 
